@@ -1,0 +1,1 @@
+using System;using System.Text;using System.Collections.Generic;using System.Collections;namespace RANGG_V10{public class Set:List<int>{}}
