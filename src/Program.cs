@@ -297,12 +297,12 @@ namespace RANGG_V10
                                 int w = 0;
 
                                 double[,] FSA = Setting.RunwayFlightSchedule(FlightSchedule, ref RW_AC, ref w, AircraftRead, r);
-                                string[] RW_ACUnique = RW_AC.Distinct().ToArray();
+                                string[] RW_ACUnique = RW_AC.Where(a => a != null).Distinct().ToArray();
 
                                 AircraftIndex = new int[RW_ACUnique.GetLength(0)];
                                 string[] AC_RUNWAY = new string[5000];
                                 int z = 0;
-                                for (int j = 0; j < RW_ACUnique.GetLength(0) - 1; j++)
+                                for (int j = 0; j < RW_ACUnique.GetLength(0); j++)
                                 {
                                     string nm = RW_ACUnique[j];
                                     string nm2 = RW_ACUnique[j];
@@ -681,8 +681,8 @@ namespace RANGG_V10
             if (PopType == 3)
             {
 #region Two lines since we have written readout functionality for two layers simultaneously
-                   outfile.WritePop(OutPopC, ContourLevels, cases, inputs, 1); 
-                   outfile.WritePop(OutPopB, ContourLevels, cases, inputs, 2);  
+                   outfile.WritePop(OutPopB, ContourLevels, cases, inputs, 1); 
+                   outfile.WritePop(OutPopC, ContourLevels, cases, inputs, 2);  
 #endregion
             }
 

@@ -49,7 +49,7 @@ namespace RANGG_V10
                 {
                     geoWrite.WriteLine();
                     geoWrite.Write("{0},", caseListing[i, 0]);
-                    for (int j = 0; j < arcLen[i].GetLength(0); j++)
+                    for (int j = 0; j < (arcLen[i]?.GetLength(0) ?? 0); j++)
                     {
                         geoWrite.Write("{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9},", arcLen[i][j],
                             perimIn[i][j], vertices[i][j], dispersionIn[i][j], girthIn[i][j], detourIn[i][j], proxIn[i][j], 
@@ -68,7 +68,7 @@ namespace RANGG_V10
             {
                 
                 radialWrite.Write("Case,");
-                for (int i = 0; i < radialPoints[0][0].GetLength(0); i++)
+                for (int i = 0; i < (radialPoints[0]?[0]?.GetLength(0) ?? 0); i++)
                 {
                     
                     radialWrite.Write("{0},", radialPoints[0][0][i, 0]);
@@ -77,7 +77,7 @@ namespace RANGG_V10
                 {
                     radialWrite.WriteLine();
                     radialWrite.Write("{0},", caseListing[i, 0]);
-                    for (int k = 0; k < radialPoints[i][j].GetLength(0); k++)
+                    for (int k = 0; k < (radialPoints[i]?[j]?.GetLength(0) ?? 0); k++)
                     {
                         radialWrite.Write("{0},", radialPoints[i][j][k, 1]);
                     }
@@ -161,7 +161,7 @@ namespace RANGG_V10
                 {
                     trajOut.WriteLine();
                     trajOut.Write("{0},", caseListing[i, 0]);
-                    for (int j = 0; j < area[i].GetLength(0); j++)
+                    for (int j = 0; j < (area[i]?.GetLength(0) ?? 0); j++)
                     {
                         trajOut.Write("{0},", area[i][j]);
                     }
@@ -289,7 +289,7 @@ namespace RANGG_V10
                 {
                     popCtsOut.WriteLine();
                     popCtsOut.Write("{0},", caseListing[i, 0]);
-                    for (int j = 0; j < popCts[i].GetLength(0); j++)
+                    for (int j = 0; j < (popCts[i]?.GetLength(0) ?? 0); j++)
                     {
                         popCtsOut.Write("{0},", popCts[i][j, 0]);
                     }
@@ -315,7 +315,7 @@ namespace RANGG_V10
                 {
                     popCtsOut.WriteLine();
                     popCtsOut.Write("{0},", caseListing[i, 0]);
-                    for (int j = 0; j < popCts[i].GetLength(0); j++)
+                    for (int j = 0; j < (popCts[i]?.GetLength(0) ?? 0); j++)
                     {
                         popCtsOut.Write("{0},", popCts[i][j, 0]);
                     }

@@ -145,7 +145,7 @@ namespace RANGG_V10
                         if (radFlag == 1)
                         {
                             if (isle < 2)
-                                radialPoints[locLoop] = CalcRadialPoints(contourPoints[locLoop]);
+                                radialPoints[locLoop] = CalcRadialPoints(contourPoints[islandNFO[0, 1]]);
                             else
                                 Console.WriteLine("Cannot compute radial points because there are multiple contour islands.");
                         }
