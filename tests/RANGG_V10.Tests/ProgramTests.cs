@@ -83,16 +83,20 @@ namespace RANGG_V10.Tests
         }
 
         [Fact]
-        public void ContourLinesAreClosedAndLieOnTheirLevels()
+        public void ContourLinesAreClosedLieOnTheirLevelsAndEncloseTheirAreas()
         {
             ExampleRun run = new ExampleRun().Run();
             Func<double, double, double> dnl = (x, y) => double.Parse(Grid(run, "AptGrids/AptDNLGrid_1_Base_Cross.csv", x, y)[2]);
-            foreach (double level in new[] { 56.0, 61, 66 })
+            double[] levels = { 56, 61, 66 };
+            for (int l = 0; l < levels.Length; l++)
             {
+                double level = levels[l];
                 string[][] file = run.Csv("OUT/Contours/Contours_Base_Cross_" + level + ".csv");
                 Assert.Equal(level, double.Parse(file[1][0]));
                 double[][] line = file.Skip(2).Take(int.Parse(file[1][1])).Select(r => r.Select(double.Parse).ToArray()).ToArray();
                 Assert.Equal(line[0], line[line.Length - 1]);
+                double area = Math.Abs(Enumerable.Range(1, line.Length - 1).Sum(i => line[i - 1][0] * line[i][1] - line[i][0] * line[i - 1][1])) / 2;
+                Assert.Equal(area, run.Numbers("Areas.csv", 1)[l], 1e-9);
                 foreach (double[] p in line)
                 {
                     // A point lies on a grid edge, where the dB value is linear between the nodes (0.5 nmi apart)
