@@ -32,12 +32,6 @@ namespace RANGG_V10
                 .OrderBy(p => Math.Atan2(p.Y - pivot.Y, p.X - pivot.X))
                 .ThenBy(p => Math.Pow(p.X - pivot.X, 2) + Math.Pow(p.Y - pivot.Y, 2)).ToList();
 
-            // Points on the last ray from the pivot are walked from the farthest in, so that the scan closes on the farthest
-            int last = sorted.Count - 1, first = last;
-            while (first > 0 && Cross(pivot, sorted[first - 1], sorted[last]) == 0)
-                first--;
-            sorted.Reverse(first, last - first + 1);
-
             List<DoublePoint> hull = new List<DoublePoint> { pivot };
             foreach (DoublePoint p in sorted)
             {

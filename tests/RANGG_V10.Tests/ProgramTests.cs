@@ -122,6 +122,13 @@ namespace RANGG_V10.Tests
                 double[] metrics = run.Numbers("GeoMetrics.csv", c);
                 Assert.Equal(30, metrics.Length);
                 Assert.All(metrics, m => Assert.InRange(m, 1e-6, 100));
+                for (int l = 0; l < 3; l++)
+                {
+                    // Girth: the least distance from the airport centroid (0.25, 0.25) to the contour, over the equal-area circle's radius
+                    string[][] line = run.Csv("OUT/Contours/Contours_" + (c == 1 ? "Base" : "Growth") + "_Cross_" + (56 + 5 * l) + ".csv").Skip(2).ToArray();
+                    double girth = line.Min(r => Math.Sqrt(Math.Pow(double.Parse(r[0]) - 0.25, 2) + Math.Pow(double.Parse(r[1]) - 0.25, 2)));
+                    Assert.Equal(girth / Math.Sqrt(area[l] / Math.PI), metrics[10 * l + 4], 1e-9);
+                }
             }
         }
 
@@ -138,6 +145,16 @@ namespace RANGG_V10.Tests
                 double[] radial = run.Numbers("RadialPoints/RadialPoints_" + level + ".csv", 2);
                 Assert.InRange(radial.Length, 1, 360);
                 Assert.All(radial, r => Assert.InRange(r, 0.01, farthest + 1e-9));
+
+                // The header names the degrees of the first case's radials at this level, in order, each between the degrees
+                // (from the centroid) of two neighbouring points of that case's contour
+                double[] degrees = run.Numbers("RadialPoints/RadialPoints_" + level + ".csv", 0);
+                Assert.Equal(run.Numbers("RadialPoints/RadialPoints_" + level + ".csv", 1).Length, degrees.Length);
+                Assert.Equal(Enumerable.Range(1, 360).Select(d => (double)d).Intersect(degrees), degrees);
+                double[] around = run.Csv("OUT/Contours/Contours_Base_Cross_" + level + ".csv").Skip(2)
+                    .Select(r => (Math.Atan2(double.Parse(r[1]) - 0.25, double.Parse(r[0]) - 0.25) * 180 / Math.PI + 360) % 360).ToArray();
+                Func<double, double, double, bool> between = (a, b, d) => Math.Abs(a - b) < 180 ? Math.Min(a, b) <= d && d <= Math.Max(a, b) : d >= Math.Max(a, b) || d <= Math.Min(a, b);
+                Assert.All(degrees, d => Assert.Contains(Enumerable.Range(1, around.Length - 1), i => between(around[i - 1], around[i], d % 360)));
             }
         }
 

@@ -68,10 +68,10 @@ namespace RANGG_V10
             {
                 
                 radialWrite.Write("Case,");
-                for (int i = 0; i < (radialPoints[0]?[0]?.GetLength(0) ?? 0); i++)
+                for (int i = 0; i < (radialPoints[0]?[j]?.GetLength(0) ?? 0); i++)
                 {
                     
-                    radialWrite.Write("{0},", radialPoints[0][0][i, 0]);
+                    radialWrite.Write("{0},", radialPoints[0][j][i, 0]);
                 }
                 for (int i = 0; i < totalcases; i++)
                 {
@@ -242,7 +242,7 @@ namespace RANGG_V10
 
         public void PrintCharts(List<PolyLine> listOut, double[] contours, string caseIndex, string[,] caseListing)
         {
-            double xMax = 0, xMin = 0, yMax = 0, yMin = 0;
+            double xMax = double.MinValue, xMin = double.MaxValue, yMax = double.MinValue, yMin = double.MaxValue;
             using (Chart chtLine = new Chart())
             {
                 chtLine.ChartAreas.Add(new ChartArea());
@@ -254,13 +254,10 @@ namespace RANGG_V10
                     for (int j = 0; j < listOut[i].PointList.Count; j++)
                     {
                         seriesA.Points.AddXY(listOut[i].PointList[j].X, listOut[i].PointList[j].Y);
-                        if (i == 0)
-                        {
-                            if (xMax < listOut[i].PointList[j].X) xMax = listOut[i].PointList[j].X;
-                            if (xMin > listOut[i].PointList[j].X) xMin = listOut[i].PointList[j].X;
-                            if (yMax < listOut[i].PointList[j].Y) yMax = listOut[i].PointList[j].Y;
-                            if (yMin > listOut[i].PointList[j].Y) yMin = listOut[i].PointList[j].Y;
-                        }
+                        if (xMax < listOut[i].PointList[j].X) xMax = listOut[i].PointList[j].X;
+                        if (xMin > listOut[i].PointList[j].X) xMin = listOut[i].PointList[j].X;
+                        if (yMax < listOut[i].PointList[j].Y) yMax = listOut[i].PointList[j].Y;
+                        if (yMin > listOut[i].PointList[j].Y) yMin = listOut[i].PointList[j].Y;
                     }
                     //Define the plotting style of the series
                     seriesA.ChartType = SeriesChartType.Line;

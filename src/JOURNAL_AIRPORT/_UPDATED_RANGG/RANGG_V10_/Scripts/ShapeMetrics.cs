@@ -279,14 +279,14 @@ namespace RANGG_V10
             {
                 if (arcLength[levelIndex] == 0)
                 {
-                    if (Convert.ToString(nPList[i]) == "NaN")
+                    if (double.IsNaN(nPList[i]))
                         nPList[i] = 0.0;
 
                     addPList += nPList[i];
                 }
                 else
                     addPList = arcLength[levelIndex];
-                if (Convert.ToString(perimeter[i]) == "NaN")
+                if (double.IsNaN(perimeter[i]))
                     perimeter[i] = 0.0;
 
                 addPerimeter += perimeter[i];
@@ -363,6 +363,7 @@ namespace RANGG_V10
             int numPoints = 0;
             double distance = 0;
             double minium = 0;
+            double[,] geoCoord = AirportCentroid();
             for (int islandNum = 0; islandNum < numIsle; islandNum++)
             {
                 numPoints += islandNFO[islandNum, 2];
@@ -386,7 +387,7 @@ namespace RANGG_V10
 
             for (int i = 0; i < pPoints.GetLength(0); i++)
             {
-                distance = Math.Sqrt((Math.Pow(pPoints[i, 0] - 1, 2) + Math.Pow(pPoints[i, 1], 2)));
+                distance = Math.Sqrt((Math.Pow(pPoints[i, 0] - geoCoord[0, 0], 2) + Math.Pow(pPoints[i, 1] - geoCoord[0, 1], 2)));
                 if (i == 0)
                     minium = distance;
                 else if (distance < minium)
@@ -519,6 +520,8 @@ namespace RANGG_V10
             int radNum = 0;
             for (int i = 0; i < radTotal; i++)
             {
+                while ((radialPoints[radNum, 0] == 0) & (radialPoints[radNum, 1] == 0))   // skip the radials with no crossing
+                    radNum++;
                 double maxRadial = 0.0;
                 double minRadial = 0.0;
                 double maxX = 0.0;
@@ -581,7 +584,7 @@ namespace RANGG_V10
                         finalrPoints[i, 2] = ((Convert.ToDouble((radNum + 1) * inc) - minRadial) / (maxRadial - minRadial)) * (maxY - minY) + minY;
                     }
                 }
-                else if ((radialPoints[radNum, 0] == 0) & (radialPoints[radNum, 1] != 0))
+                else if ((radialPoints[radNum, 0] == 0) | (radialPoints[radNum, 1] == 0))
                 {
                     finalrPoints[i, 0] = Convert.ToDouble(radNum + 1) * inc;
                     if (allxypoints[radialPoints[radNum, 1], 2] > allxypoints[radialPoints[radNum, 0], 2])
@@ -855,28 +858,28 @@ namespace RANGG_V10
 
         public double ComputeLength(List<PolyLine> contourXY, int numIsle, int[,] islandNFO)
         {
-            double X_max = 0;
-            double X_min = 0;
+            double X_max = double.MinValue;
+            double X_min = double.MaxValue;
 
             for (int i = 0; i < contourXY[islandNFO[0, 1]].PointList.Count; i++)
             {
                 X_max = Math.Max(X_max, contourXY[islandNFO[0, 1]].PointList[i].X);
                 X_min = Math.Min(X_min, contourXY[islandNFO[0, 1]].PointList[i].X);
             }
-            return (Math.Abs(X_max) + Math.Abs(X_min));
+            return (X_max - X_min);
         }
 
         public double ComputeWidth(List<PolyLine> contourXY, int numIsle, int[,] islandNFO)
         {
-            double Y_max = 0;
-            double Y_min = 0;
+            double Y_max = double.MinValue;
+            double Y_min = double.MaxValue;
 
             for (int i = 0; i < contourXY[islandNFO[0, 1]].PointList.Count; i++)
             {
                 Y_max = Math.Max(Y_max, contourXY[islandNFO[0, 1]].PointList[i].Y);
                 Y_min = Math.Min(Y_min, contourXY[islandNFO[0, 1]].PointList[i].Y);
             }
-            return (Math.Abs(Y_max) + Math.Abs(Y_min));
+            return (Y_max - Y_min);
         }
 
         // Tests whether a point (testx, testy) is inside a polygon
