@@ -269,15 +269,15 @@ namespace RANGG_V10
                                         {
                                             try
                                             {
-                                                new System.Runtime.MemoryFailPoint(17);
-                                                Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
+                                                using (new System.Runtime.MemoryFailPoint(17))
+                                                    Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
                                                 break;
                                             }
                                             catch (System.InsufficientMemoryException er1)
                                             {
                                                 Console.WriteLine(er1.Message);
                                                 Ranger.RemoveAt(Ranger.Count - 1);
-                                                Ranger2.RemoveAt(Ranger2.Count - 1);
+                                                Ranger2.RemoveAt(Ranger2.Count - 2);
                                                 AircraftIndex[j] = AircraftIndex[j] - 1;
                                                 Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                             }
@@ -338,15 +338,15 @@ namespace RANGG_V10
                                             {
                                                 try
                                                 {
-                                                    new System.Runtime.MemoryFailPoint(17);
-                                                    Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
+                                                    using (new System.Runtime.MemoryFailPoint(17))
+                                                        Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
                                                     break;
                                                 }
                                                 catch (System.InsufficientMemoryException er1)
                                                 {
                                                     Console.WriteLine(er1.Message);
                                                     Ranger.RemoveAt(Ranger.Count - 1);
-                                                    Ranger2.RemoveAt(Ranger2.Count - 1);
+                                                    Ranger2.RemoveAt(Ranger2.Count - 2);
                                                     AircraftIndex[j] = AircraftIndex[j] - 1;
                                                     Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                                 }
@@ -390,14 +390,15 @@ namespace RANGG_V10
                         if (PowerBased == 1)
                         {
         #region Two part Power-Share Based Grid Output
-                            Gnr = IterRWY.GetLength(0);
                             while (true)
                             {
                                 try
                                 {
-                                    new System.Runtime.MemoryFailPoint(17);
-                                    AppDepDistOut2 = NoiseInit.AppDepDistribution(AptsGridRWYBack[0], IterRWY);
-                                    OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                    using (new System.Runtime.MemoryFailPoint(17))
+                                    {
+                                        AppDepDistOut2 = NoiseInit.AppDepDistribution(AptsGridRWYBack[0], IterRWY);
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                    }
                                     break;
                                 }
                                 catch (System.InsufficientMemoryException er2)
@@ -424,14 +425,15 @@ namespace RANGG_V10
                         else if (UtilizationBased == 1)
                         {
         #region Two part Utilization Based Grid Output
-                            Gnr = IterRWY.GetLength(0);
                             while (true)
                             {
                                 try
                                 {
-                                    new System.Runtime.MemoryFailPoint(17);
-                                    AppDepDistOut2 = NoiseInit.UtilDistribution(AptsGridRWYBack[0], IterRWY);
-                                    OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                    using (new System.Runtime.MemoryFailPoint(17))
+                                    {
+                                        AppDepDistOut2 = NoiseInit.UtilDistribution(AptsGridRWYBack[0], IterRWY);
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                    }
                                     break;
                                 }
                                 catch (System.InsufficientMemoryException er3)
@@ -461,8 +463,8 @@ namespace RANGG_V10
                             {
                                 try
                                 {
-                                    new System.Runtime.MemoryFailPoint(17);
-                                    OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AptsGridRWYBack, LandingShare, TakeoffShare, NR, FSS);
+                                    using (new System.Runtime.MemoryFailPoint(17))
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AptsGridRWYBack, LandingShare, TakeoffShare, NR, FSS);
                                     break;
                                 }
                                 catch (System.InsufficientMemoryException er4)
