@@ -466,7 +466,7 @@ namespace RANGG_V10
                     xGrid = xGrid.Distinct().ToArray();
                     yGrid = yGrid.Distinct().ToArray();
 
-                    if (dbGrid[0].ToString() != "-Infinity")  //Fixes an issue when contours are really small
+                    if (!double.IsNegativeInfinity(dbGrid[0]))  //Fixes an issue when contours are really small
                     {
 
                         alglib.spline2dinterpolant s;

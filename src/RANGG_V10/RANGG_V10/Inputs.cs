@@ -56,7 +56,7 @@ namespace RANGG_V10
                         {
                             list2.Add(s2.Trim());
                         }
-                        if (arr1.Length >= 1)
+                        if (s.Trim().Length >= 1)
                         {
                             list.Add(list2);
                         }
@@ -291,9 +291,9 @@ namespace RANGG_V10
             double[,] output = new double[flightSchedRows, 5];
             double[,] output2;
             int j = 0;
+            int[] compareUniqueOPs = new int[flightSchedByRunway.GetLength(0)];
             for (int i = 0; i < flightSchedRows; i++)
             {
-                int[] compareUniqueOPs = new int[flightSchedByRunway.GetLength(0)];
                 if (acListByRunway[i] == aircraft)
                 {
                     if (flightSchedByRunway[i, 1] != 0 || flightSchedByRunway[i, 2] != 0 || flightSchedByRunway[i, 3] != 0 || flightSchedByRunway[i, 4] != 0)
