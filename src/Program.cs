@@ -53,26 +53,26 @@ namespace RANGG_V10
             double[] ContourLevels = Setting.ReadLookup("ContourLevels.csv");
             //Production
             int RunwayGridOutput = Convert.ToInt16(Settings[0, 1]);
-            int normalized = Convert.ToInt16(Settings[1, 1]);
+            int AirportGridOutput = Convert.ToInt16(Settings[1, 1]);
             int AreaCalc = Convert.ToInt16(Settings[2, 1]);
-            int WidthCalc = Convert.ToInt16(Settings[3, 1]);
-            int LengthCalc = Convert.ToInt16(Settings[4, 1]);
+            int LengthCalc = Convert.ToInt16(Settings[3, 1]);
+            int WidthCalc = Convert.ToInt16(Settings[4, 1]);
             int ArcLenCalc = Convert.ToInt16(Settings[5, 1]);
             int PerimeterCalc = Convert.ToInt16(Settings[6, 1]);
             int VerticesCalc = Convert.ToInt16(Settings[7, 1]);
             int DispersionCalc = Convert.ToInt16(Settings[8, 1]);
             int GirthCalc = Convert.ToInt16(Settings[9, 1]);
             int DetourCalc = Convert.ToInt16(Settings[10, 1]);
-            int ProximityCalc = Convert.ToInt16(Settings[11, 1]);
-            int SpinCalc = Convert.ToInt16(Settings[12, 1]);
-            int CohesionCalc = Convert.ToInt16(Settings[13, 1]);
-            int DepthCalc = Convert.ToInt16(Settings[14, 1]);
-            int RadialPoints = Convert.ToInt16(Settings[15, 1]);
-            int ContourPop = Convert.ToInt16(Settings[16, 1]);
+            int RadialPoints = Convert.ToInt16(Settings[11, 1]);
+            int ProximityCalc = Convert.ToInt16(Settings[12, 1]);
+            int SpinCalc = Convert.ToInt16(Settings[13, 1]);
+            int CohesionCalc = Convert.ToInt16(Settings[14, 1]);
+            int DepthCalc = Convert.ToInt16(Settings[15, 1]);
+            int ContourPlot = Convert.ToInt16(Settings[16, 1]);
             int method = Convert.ToInt16(Settings[17, 1]);
-            int FSS = Convert.ToInt16(Settings[18, 1]);
-            int TakeoffShare = Convert.ToInt16(Settings[19, 1]);
-            int LandingShare = Convert.ToInt16(Settings[20, 1]);
+            int MirrorGrid = Convert.ToInt16(Settings[18, 1]);
+            int Rounding = Convert.ToInt16(Settings[19, 1]);
+            int Metric = Convert.ToInt16(Settings[20, 1]);
             int PowerBased = Convert.ToInt16(Settings[21, 1]);
             int UtilizationBased = Convert.ToInt16(Settings[22, 1]);
             int RunwayMethod = Convert.ToInt16(Settings[23, 1]);
@@ -397,7 +397,7 @@ namespace RANGG_V10
                                     using (new System.Runtime.MemoryFailPoint(17))
                                     {
                                         AppDepDistOut2 = NoiseInit.AppDepDistribution(AptsGridRWYBack[0], IterRWY);
-                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, Metric, Rounding, NR, MirrorGrid);
                                     }
                                     break;
                                 }
@@ -432,7 +432,7 @@ namespace RANGG_V10
                                     using (new System.Runtime.MemoryFailPoint(17))
                                     {
                                         AppDepDistOut2 = NoiseInit.UtilDistribution(AptsGridRWYBack[0], IterRWY);
-                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, LandingShare, TakeoffShare, NR, FSS);
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AppDepDistOut2, Metric, Rounding, NR, MirrorGrid);
                                     }
                                     break;
                                 }
@@ -464,7 +464,7 @@ namespace RANGG_V10
                                 try
                                 {
                                     using (new System.Runtime.MemoryFailPoint(17))
-                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AptsGridRWYBack, LandingShare, TakeoffShare, NR, FSS);
+                                        OperationsAdjustmentFinal = NoiseInit.RunwayLevelNoise(AptsGridRWYBack, Metric, Rounding, NR, MirrorGrid);
                                     break;
                                 }
                                 catch (System.InsufficientMemoryException er4)
@@ -493,11 +493,11 @@ namespace RANGG_V10
 
                         if (ACOps == 1)
                         {
-                            AptsGridRWYOut[k] = g2.AptGridSum(AppDepDistOut, normalized, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
+                            AptsGridRWYOut[k] = g2.AptGridSum(AppDepDistOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
                         }
                         else
                         {
-                            POINTSInROXLogic = g2.AptGridSum(AppDepDistOut, normalized, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
+                            POINTSInROXLogic = g2.AptGridSum(AppDepDistOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
                         }
                     }
 
@@ -507,7 +507,7 @@ namespace RANGG_V10
                     if (ACOps == 1)
                     {
         #region Aircraft Contribution Writeout
-                        POINTSInROXLogic = g3.AptGridSum(AptsGridRWYOut, normalized, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
+                        POINTSInROXLogic = g3.AptGridSum(AptsGridRWYOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
                         g3.numRows = POINTSInROXLogic.GetLength(0);
                         g3.ClassContributions(AptsGridRWYOut, POINTSInROXLogic, inputs[c, 0], inputs[c, 1], inputs[c, 2], out_namesEAP_unique, ContribOutput, ScoreOutput, ref ContribSumInterim);
                         string[] outer_other_name = new string[10];
@@ -540,9 +540,9 @@ namespace RANGG_V10
                     }
 
                     Contours ctr = new Contours();
-                    List<wContour.PolyLine> nrc = ctr.ContourPrep(POINTSInROXLogic, ContourLevels, Contour, Convert.ToString(c), IterRWY, ContourPop, inputs, ContourOutput);
+                    List<wContour.PolyLine> nrc = ctr.ContourPrep(POINTSInROXLogic, ContourLevels, Contour, Convert.ToString(c), IterRWY, ContourPlot, inputs, ContourOutput);
 #region Metrics
-                    ShapeMetrics sm1 = new ShapeMetrics(AreaCalc, WidthCalc, LengthCalc, ArcLenCalc, PerimeterCalc, VerticesCalc, DispersionCalc, GirthCalc, DetourCalc, ProximityCalc, SpinCalc, CohesionCalc, DepthCalc, RadialPoints, inputs[c, 1]);
+                    ShapeMetrics sm1 = new ShapeMetrics(AreaCalc, LengthCalc, WidthCalc, ArcLenCalc, PerimeterCalc, VerticesCalc, DispersionCalc, GirthCalc, DetourCalc, RadialPoints, ProximityCalc, SpinCalc, CohesionCalc, DepthCalc, inputs[c, 1]);
     #region Airport Geometry Inputs for Shape Indexing
                     sm1.airportGeometry = IterRWY;
     #endregion
@@ -642,12 +642,12 @@ namespace RANGG_V10
                 outfile.WriteArea(OutArea, OutLength, OutWidth, ContourLevels, cases, inputs);
             }
 
-            if (ArcLenCalc == 1 | PerimeterCalc == 1 | VerticesCalc == 1 | DispersionCalc == 1 | GirthCalc == 1 | DetourCalc == 1 | SpinCalc == 1 | CohesionCalc == 1 | DepthCalc == 1 | RadialPoints == 1)
+            if (ArcLenCalc == 1 | PerimeterCalc == 1 | VerticesCalc == 1 | DispersionCalc == 1 | GirthCalc == 1 | DetourCalc == 1 | ProximityCalc == 1 | SpinCalc == 1 | CohesionCalc == 1 | DepthCalc == 1)
             {
                 outfile.WriteGeoMetrics(OutArcLen, OutPAI, OutVertices, OutDispersionIndex, OutGirthIndex, OutDetourIndex, OutProximityIndex, OutSpinIndex, OutCohesionIndex, OutDepthIndex, ContourLevels, cases, inputs);
             }
 
-            if (ProximityCalc == 1)
+            if (RadialPoints == 1)
             {
                 Directory.CreateDirectory(radialdir);
                 Directory.SetCurrentDirectory(radialdir);
