@@ -27,7 +27,7 @@ namespace RANGG_V10
             string currentDir = Directory.GetCurrentDirectory() ?? "";
             string subDirG = "RunwayGrids";
             string subDir = "AptGrids";
-            string Contour = "Contours";
+            string contourdir = "Contours";
             string indir = "IN";
             string outdir = "OUT";
             string confdir = "CONFIG";
@@ -105,13 +105,13 @@ namespace RANGG_V10
             //This reads in the file we are going to use for our grid calculations
             String[,] inputs = Setting.ReadLookup("CaseList.csv", 4); 
             int cases = inputs.GetLength(0);
-            String[,] RadialPointsOut = new String[1, 1];
+            String[,] LocalPoints = new String[1, 1];
             String[,] LocalPointsOut = new String[1, 1];
 
             if (LocalPointMethod == 1) 
             {
-                RadialPointsOut = Setting.ReadLookup("LocalPoints.csv", 1);
-                LocalPointsOut = new String[cases, RadialPointsOut.GetLength(0) + 1];
+                LocalPoints = Setting.ReadLookup("LocalPoints.csv", 1);
+                LocalPointsOut = new String[cases, LocalPoints.GetLength(0) + 1];
             }
 
             Outputs outfile = new Outputs();
@@ -154,8 +154,8 @@ namespace RANGG_V10
 
         #region Matrix Read In & Preperation
             //A schedule denotes multiple operations at all airports in a case
-            ArrayList Ranger = new ArrayList();
-            ArrayList Ranger2 = new ArrayList();
+            ArrayList ACGrids = new ArrayList();
+            ArrayList ACGridNames = new ArrayList();
 
             for (int c = 0; c < cases; c++)
             { 
@@ -170,7 +170,7 @@ namespace RANGG_V10
                     double[,] IterRWY = Setting.ReadRunway("Runway_" + inputs[c, 2] + ".csv");
 
                     //Matrix Initalizers
-                    double[,] POINTSInROXLogic = new double[AptGridNum, 3];
+                    double[,] AptGrid = new double[AptGridNum, 3];
                     int Gnr = IterRWY.GetLength(0);
                     double[][,] AppDepDistOut = new double[Gnr][,];
                     Grids NoiseInit = new Grids(AptGridNum);
@@ -253,14 +253,14 @@ namespace RANGG_V10
 
                                 if (nm2 == nm) 
                                 {
-                                    if (Ranger2.Contains(AircraftReadUnique[j]))
+                                    if (ACGridNames.Contains(AircraftReadUnique[j]))
                                     {
-                                        AircraftIndex[j] = Ranger2.IndexOf(AircraftReadUnique[j]);
+                                        AircraftIndex[j] = ACGridNames.IndexOf(AircraftReadUnique[j]);
                                     }
                                     else
                                     {
-                                        Ranger2.Add(AircraftReadUnique[j]);
-                                        AircraftIndex[j] = Ranger2.IndexOf(AircraftReadUnique[j]);
+                                        ACGridNames.Add(AircraftReadUnique[j]);
+                                        AircraftIndex[j] = ACGridNames.IndexOf(AircraftReadUnique[j]);
 
                                         AC_RUNWAY[z] = AircraftReadUnique[j];
                                         Array.Resize(ref AC_RUNWAY, 1);
@@ -270,21 +270,21 @@ namespace RANGG_V10
                                             try
                                             {
                                                 using (new System.Runtime.MemoryFailPoint(17))
-                                                    Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
+                                                    ACGrids.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
                                                 break;
                                             }
                                             catch (System.InsufficientMemoryException er1)
                                             {
                                                 Console.WriteLine(er1.Message);
-                                                Ranger.RemoveAt(Ranger.Count - 1);
-                                                Ranger2.RemoveAt(Ranger2.Count - 2);
+                                                ACGrids.RemoveAt(ACGrids.Count - 1);
+                                                ACGridNames.RemoveAt(ACGridNames.Count - 2);
                                                 AircraftIndex[j] = AircraftIndex[j] - 1;
                                                 Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                             }
                                         }
                                     }
         #region AC Operations Adjustment
-                                    AptsGridRWYBack = NoiseInit.OperationsAdjustment((ArrayList)Ranger[AircraftIndex[j]], FlightSchedule, AircraftReadUnique[j], Gnr, IterRWY, AptsGridRWYBack, AircraftRead); 
+                                    AptsGridRWYBack = NoiseInit.OperationsAdjustment((ArrayList)ACGrids[AircraftIndex[j]], FlightSchedule, AircraftReadUnique[j], Gnr, IterRWY, AptsGridRWYBack, AircraftRead); 
         #endregion
                                 }
                             }
@@ -322,14 +322,14 @@ namespace RANGG_V10
 
                                     if (nm2 == nm)
                                     {
-                                        if (Ranger2.Contains(RW_ACUnique[j]))
+                                        if (ACGridNames.Contains(RW_ACUnique[j]))
                                         {
-                                            AircraftIndex[j] = Ranger2.IndexOf(RW_ACUnique[j]);
+                                            AircraftIndex[j] = ACGridNames.IndexOf(RW_ACUnique[j]);
                                         }
                                         else
                                         {
-                                            Ranger2.Add(RW_ACUnique[j]);
-                                            AircraftIndex[j] = Ranger2.IndexOf(RW_ACUnique[j]);
+                                            ACGridNames.Add(RW_ACUnique[j]);
+                                            AircraftIndex[j] = ACGridNames.IndexOf(RW_ACUnique[j]);
                                             
                                             AC_RUNWAY[z] = RW_ACUnique[j];
                                             Array.Resize(ref AC_RUNWAY, 1);
@@ -339,24 +339,24 @@ namespace RANGG_V10
                                                 try
                                                 {
                                                     using (new System.Runtime.MemoryFailPoint(17))
-                                                        Ranger.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
+                                                        ACGrids.AddRange(Setting.ReadACGridsMaster(AC_RUNWAY, AptGridNum));
                                                     break;
                                                 }
                                                 catch (System.InsufficientMemoryException er1)
                                                 {
                                                     Console.WriteLine(er1.Message);
-                                                    Ranger.RemoveAt(Ranger.Count - 1);
-                                                    Ranger2.RemoveAt(Ranger2.Count - 2);
+                                                    ACGrids.RemoveAt(ACGrids.Count - 1);
+                                                    ACGridNames.RemoveAt(ACGridNames.Count - 2);
                                                     AircraftIndex[j] = AircraftIndex[j] - 1;
                                                     Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                                 }
                                             }
                                         }
-                                        AptsGridRWYBack = NoiseInit.OperationsAdjustmentByRunway((ArrayList)Ranger[AircraftIndex[j]], FSA, RW_ACUnique[j], Gnr, r, IterRWY, AptsGridRWYBack, RW_AC);
+                                        AptsGridRWYBack = NoiseInit.OperationsAdjustmentByRunway((ArrayList)ACGrids[AircraftIndex[j]], FSA, RW_ACUnique[j], Gnr, r, IterRWY, AptsGridRWYBack, RW_AC);
                                     }
                                 }
-                                Ranger.RemoveRange(0, Ranger.Count);
-                                Ranger2.RemoveRange(0, Ranger2.Count);
+                                ACGrids.RemoveRange(0, ACGrids.Count);
+                                ACGridNames.RemoveRange(0, ACGridNames.Count);
                             }
                         }
                         else
@@ -404,8 +404,8 @@ namespace RANGG_V10
                                 catch (System.InsufficientMemoryException er2)
                                 {
                                     Console.WriteLine(er2.Message);
-                                    Ranger2.RemoveAt(Ranger2.Count - 1);
-                                    Ranger.RemoveAt(Ranger.Count - 1);
+                                    ACGridNames.RemoveAt(ACGridNames.Count - 1);
+                                    ACGrids.RemoveAt(ACGrids.Count - 1);
                                     Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                 }
                             }
@@ -439,8 +439,8 @@ namespace RANGG_V10
                                 catch (System.InsufficientMemoryException er3)
                                 {
                                     Console.WriteLine(er3.Message);
-                                    Ranger2.RemoveAt(Ranger2.Count - 1);
-                                    Ranger.RemoveAt(Ranger.Count - 1);
+                                    ACGridNames.RemoveAt(ACGridNames.Count - 1);
+                                    ACGrids.RemoveAt(ACGrids.Count - 1);
                                     Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                 }
                             }
@@ -470,8 +470,8 @@ namespace RANGG_V10
                                 catch (System.InsufficientMemoryException er4)
                                 {
                                     Console.WriteLine(er4.Message);
-                                    Ranger2.RemoveAt(Ranger2.Count - 1);
-                                    Ranger.RemoveAt(Ranger.Count - 1);
+                                    ACGridNames.RemoveAt(ACGridNames.Count - 1);
+                                    ACGrids.RemoveAt(ACGrids.Count - 1);
                                     Array.Copy(AircraftIndex, 0, AircraftIndex, 0, AircraftIndex.GetLength(0) - 1);
                                 }
                             }
@@ -497,31 +497,31 @@ namespace RANGG_V10
                         }
                         else
                         {
-                            POINTSInROXLogic = g2.AptGridSum(AppDepDistOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
+                            AptGrid = g2.AptGridSum(AppDepDistOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
                         }
                     }
 
-                    Grids g3 = new Grids(POINTSInROXLogic.GetLength(0), 3, AptsGridRWYOut.GetLength(0)); //This is grid for a final sum
+                    Grids g3 = new Grids(AptGrid.GetLength(0), 3, AptsGridRWYOut.GetLength(0)); //This is grid for a final sum
                     double[] ContribSumInterim = new double[AptsGridRWYOut.GetLength(0)];
                     
                     if (ACOps == 1)
                     {
         #region Aircraft Contribution Writeout
-                        POINTSInROXLogic = g3.AptGridSum(AptsGridRWYOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
-                        g3.numRows = POINTSInROXLogic.GetLength(0);
-                        g3.ClassContributions(AptsGridRWYOut, POINTSInROXLogic, inputs[c, 0], inputs[c, 1], inputs[c, 2], out_namesEAP_unique, ContribOutput, ScoreOutput, ref ContribSumInterim);
-                        string[] outer_other_name = new string[10];
+                        AptGrid = g3.AptGridSum(AptsGridRWYOut, AirportGridOutput, subDir, inputs[c, 1], inputs[c, 2], inputs[c, 0]);
+                        g3.numRows = AptGrid.GetLength(0);
+                        g3.ClassContributions(AptsGridRWYOut, AptGrid, inputs[c, 0], inputs[c, 1], inputs[c, 2], out_namesEAP_unique, ContribOutput, ScoreOutput, ref ContribSumInterim);
+                        string[] classNames = new string[10];
                         if (EAP == 0)
                         {   //This denotes separate contributions
-                            outer_other_name = out_names;
+                            classNames = out_names;
                         }
                         else if (EAP == 1)
                         {   //This denotes separate contributions
-                            outer_other_name = out_namesEAP;
+                            classNames = out_namesEAP;
                         }
                         for (int y = 0; y < out_namesEAP_unique.GetLength(0); y++)
                         {
-                            var x = Array.IndexOf(outer_other_name, out_namesEAP_unique[y]);
+                            var x = Array.IndexOf(classNames, out_namesEAP_unique[y]);
                             ContribSum[x, c] = ContribSumInterim[y];
                         }
         #endregion
@@ -532,15 +532,15 @@ namespace RANGG_V10
 #region Local Points get stored as their own bit.
                         LocalPointsOut[c, 0] = inputs[c, 0];
 
-                        for (int g = 0; g < RadialPointsOut.GetLength(0); g++)
+                        for (int g = 0; g < LocalPoints.GetLength(0); g++)
                         {
-                            LocalPointsOut[c, g + 1] = Convert.ToString(POINTSInROXLogic[Convert.ToInt32(RadialPointsOut[g, 0]), 2]);
+                            LocalPointsOut[c, g + 1] = Convert.ToString(AptGrid[Convert.ToInt32(LocalPoints[g, 0]), 2]);
                         }
 #endregion
                     }
 
                     Contours ctr = new Contours();
-                    List<wContour.PolyLine> nrc = ctr.ContourPrep(POINTSInROXLogic, ContourLevels, Contour, Convert.ToString(c), IterRWY, ContourPlot, inputs, ContourOutput);
+                    List<wContour.PolyLine> contourLines = ctr.ContourPrep(AptGrid, ContourLevels, contourdir, Convert.ToString(c), IterRWY, ContourPlot, inputs, ContourOutput);
 #region Metrics
                     ShapeMetrics sm1 = new ShapeMetrics(AreaCalc, LengthCalc, WidthCalc, ArcLenCalc, PerimeterCalc, VerticesCalc, DispersionCalc, GirthCalc, DetourCalc, RadialPoints, ProximityCalc, SpinCalc, CohesionCalc, DepthCalc, inputs[c, 1]);
     #region Airport Geometry Inputs for Shape Indexing
@@ -548,7 +548,7 @@ namespace RANGG_V10
     #endregion
                     try
                     {
-                        sm1.MetricArrange(POINTSInROXLogic, nrc, ContourLevels.GetLength(0), ContourLevels);
+                        sm1.MetricArrange(AptGrid, contourLines, ContourLevels.GetLength(0), ContourLevels);
                     }
                     catch
                     {
@@ -576,11 +576,11 @@ namespace RANGG_V10
                         double[,] Pop_Data = Setting.ReadLookupDoubleMat("Population_Grid_" + inputs[c, 3] + ".csv");
                         if (PopMethod == 0)
                         {
-                            OutPop[c] = g3.PopulationCounts(POINTSInROXLogic, ContourLevels, Pop_Data);
+                            OutPop[c] = g3.PopulationCounts(AptGrid, ContourLevels, Pop_Data);
                         }
                         else if (PopMethod == 1)
                         {
-                            OutPop[c] = ctr.ContourPopCalc(Pop_Data, nrc);
+                            OutPop[c] = ctr.ContourPopCalc(Pop_Data, contourLines);
                         }
 
                         Directory.SetCurrentDirectory(Path.GetDirectoryName(Directory.GetCurrentDirectory()));
@@ -592,11 +592,11 @@ namespace RANGG_V10
                         double[,] Pop_Data = Setting.ReadLookupDoubleMat("Population_Centroid_" + inputs[c, 3] + ".csv");
                         if (PopMethod == 0)
                         {
-                            OutPop[c] = g3.PopulationCentroidCounts(POINTSInROXLogic, ContourLevels, Pop_Data);
+                            OutPop[c] = g3.PopulationCentroidCounts(AptGrid, ContourLevels, Pop_Data);
                         }
                         else if (PopMethod == 1)
                         {
-                            OutPop[c] = ctr.ContourPopCalc(Pop_Data, nrc);
+                            OutPop[c] = ctr.ContourPopCalc(Pop_Data, contourLines);
                         }
 
                         Directory.SetCurrentDirectory(Path.GetDirectoryName(Directory.GetCurrentDirectory()));
@@ -610,13 +610,13 @@ namespace RANGG_V10
                         //Two methods - one call for each type of population counting structure
                         if (PopMethod == 0)
                         {
-                            OutPopC[c] = g3.PopulationCentroidCounts(POINTSInROXLogic, ContourLevels, Pop_Data);
-                            OutPopB[c] = g3.PopulationCounts(POINTSInROXLogic, ContourLevels, Pop_Data2);
+                            OutPopC[c] = g3.PopulationCentroidCounts(AptGrid, ContourLevels, Pop_Data);
+                            OutPopB[c] = g3.PopulationCounts(AptGrid, ContourLevels, Pop_Data2);
                         }
                         else if (PopMethod == 1)
                         {
-                            OutPopB[c] = ctr.ContourPopCalc(Pop_Data2, nrc);
-                            OutPopC[c] = OutPop[c] = ctr.ContourPopCalc(Pop_Data, nrc);
+                            OutPopB[c] = ctr.ContourPopCalc(Pop_Data2, contourLines);
+                            OutPopC[c] = OutPop[c] = ctr.ContourPopCalc(Pop_Data, contourLines);
                         }
 
                         Directory.SetCurrentDirectory(Path.GetDirectoryName(Directory.GetCurrentDirectory()));
