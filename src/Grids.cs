@@ -104,7 +104,7 @@ namespace RANGG_V10
             double[,] outMasterGrid = new double[numRows, 4];
             double arrivalOps, arrGain, depOps, depGain;
             int adjStage;
-            int _outMasterGrid = acGrid.GetLength(1)-1;
+            int depCol = acGrid.GetLength(1)-1;
 
             for (int at = 0; at < numRows; at++)
             {
@@ -122,11 +122,11 @@ namespace RANGG_V10
 
                     adjStage = stageInfo[i] + 1;
 
-                    for (; adjStage >= _outMasterGrid && adjStage > 1; adjStage--) 
+                    for (; adjStage >= depCol && adjStage > 1; adjStage--) 
                     {}                   
 
                     outMasterGrid[at, 2] = outMasterGrid[at, 2] + (arrivalOps * acGrid[at,adjStage]) + (arrGain * 10 * acGrid[at,adjStage]);
-                    outMasterGrid[at, 3] = outMasterGrid[at, 3] + (depOps * acGrid[at,_outMasterGrid]) + (depGain * 10 * acGrid[at,_outMasterGrid]);
+                    outMasterGrid[at, 3] = outMasterGrid[at, 3] + (depOps * acGrid[at,depCol]) + (depGain * 10 * acGrid[at,depCol]);
                 }
             }
             return outMasterGrid;
@@ -138,7 +138,7 @@ namespace RANGG_V10
             double arrivalOps, arrGain, depOps, depGain;
             int adjStage;
             ArrayList acStore = (ArrayList)acGrid[0];
-            int _outMasterGrid = acStore.Count-1;
+            int depCol = acStore.Count-1;
 
             for (int at = 0; at < numRows; at++)
             {
@@ -157,11 +157,11 @@ namespace RANGG_V10
 
                     adjStage = stageInfo[i] + 1;
 
-                    for (; adjStage >= _outMasterGrid && adjStage > 1; adjStage--)
+                    for (; adjStage >= depCol && adjStage > 1; adjStage--)
                     { }
 
                     outMasterGrid[at, 2] = outMasterGrid[at, 2] + (arrivalOps * Convert.ToDouble(acStore[adjStage])) + (arrGain * 10 * Convert.ToDouble(acStore[adjStage]));
-                    outMasterGrid[at, 3] = outMasterGrid[at, 3] + (depOps * Convert.ToDouble(acStore[_outMasterGrid])) + (depGain * 10 * Convert.ToDouble(acStore[_outMasterGrid]));
+                    outMasterGrid[at, 3] = outMasterGrid[at, 3] + (depOps * Convert.ToDouble(acStore[depCol])) + (depGain * 10 * Convert.ToDouble(acStore[depCol]));
                 }
             }
             return outMasterGrid;
@@ -420,14 +420,14 @@ namespace RANGG_V10
 
             alglib.spline2dinterpolant s;
             alglib.spline2dbuildbilinearv(xGrid, xGrid.GetLength(0), yGrid, yGrid.GetLength(0), dbGrid, 1, out s);
-            double ptX;
-            double yT2;
+            double rotY;
+            double rotX;
 
             for (int i = 0; i < runwayGrid.GetLength(0); i++)
             {
-                yT2 = Math.Round(((runwayGrid[i, 0] - transX) * (Math.Cos((360 - rot) * Math.PI / 180))) - ((runwayGrid[i, 1] - transY) * (Math.Sin((360 - rot) * (Math.PI) / 180))), 4);
-                ptX = Math.Round(((runwayGrid[i, 0] - transX) * (Math.Sin((360 - rot) * (Math.PI) / 180))) + ((runwayGrid[i, 1] - transY) * Math.Cos((360 - rot) * (Math.PI) / 180)), 4);
-                result[i, 2] = alglib.spline2dcalc(s, yT2, ptX);
+                rotX = Math.Round(((runwayGrid[i, 0] - transX) * (Math.Cos((360 - rot) * Math.PI / 180))) - ((runwayGrid[i, 1] - transY) * (Math.Sin((360 - rot) * (Math.PI) / 180))), 4);
+                rotY = Math.Round(((runwayGrid[i, 0] - transX) * (Math.Sin((360 - rot) * (Math.PI) / 180))) + ((runwayGrid[i, 1] - transY) * Math.Cos((360 - rot) * (Math.PI) / 180)), 4);
+                result[i, 2] = alglib.spline2dcalc(s, rotX, rotY);
             }
             return result;
         }
@@ -443,8 +443,8 @@ namespace RANGG_V10
                 double transY = runwayGeo[r, 2];
                 double rot = runwayGeo[r, 3];
 
-                double yT2;
-                double ptX;
+                double rotX;
+                double rotY;
                 double[] xGrid = new double[runwayGrid[0].GetLength(0)];
                 double[] yGrid = new double[runwayGrid[0].GetLength(0)];
                 double[] dbGrid = new double[runwayGrid[0].GetLength(0)];
@@ -474,11 +474,11 @@ namespace RANGG_V10
 
                         for (int i = 0; i < runwayGrid[r].GetLength(0); i++)
                         {
-                            yT2 = Math.Round(((runwayGrid[r][i, 0] - transX) * (Math.Cos((360 - rot) * Math.PI / 180))) - ((runwayGrid[r][i, 1] - transY) * (Math.Sin((360 - rot) * (Math.PI) / 180))), 4);
-                            ptX = Math.Round(((runwayGrid[r][i, 0] - transX) * (Math.Sin((360 - rot) * (Math.PI) / 180))) + ((runwayGrid[r][i, 1] - transY) * Math.Cos((360 - rot) * (Math.PI) / 180)), 4);
+                            rotX = Math.Round(((runwayGrid[r][i, 0] - transX) * (Math.Cos((360 - rot) * Math.PI / 180))) - ((runwayGrid[r][i, 1] - transY) * (Math.Sin((360 - rot) * (Math.PI) / 180))), 4);
+                            rotY = Math.Round(((runwayGrid[r][i, 0] - transX) * (Math.Sin((360 - rot) * (Math.PI) / 180))) + ((runwayGrid[r][i, 1] - transY) * Math.Cos((360 - rot) * (Math.PI) / 180)), 4);
                             RwySpline[r][i, 0] = runwayGrid[r][i, 0];        // Return the original coordinates
                             RwySpline[r][i, 1] = runwayGrid[r][i, 1];
-                            RwySpline[r][i, 2] = alglib.spline2dcalc(s, yT2, ptX); 
+                            RwySpline[r][i, 2] = alglib.spline2dcalc(s, rotX, rotY); 
                         }
                     }
                     else
@@ -600,7 +600,7 @@ namespace RANGG_V10
 
 
             ArrayList acStore = (ArrayList)acGrid[0];
-            int _outMasterGrid = acStore.Count-1;
+            int depCol = acStore.Count-1;
 
             //for each runway
             for (int rw = 0; rw < numRunways; rw++)
@@ -625,11 +625,11 @@ namespace RANGG_V10
                             
                             //Adjusting for test files
                             adjStage = (int)schedInfo[i, 5] - 1;
-                            for (; adjStage >= _outMasterGrid && adjStage > 1; adjStage--)
+                            for (; adjStage >= depCol && adjStage > 1; adjStage--)
                             { }
 
                             outMasterGrid[rw][row, 0] = outMasterGrid[rw][row, 0] + (adjArr * Convert.ToDouble(acStore[adjStage])) + (adjArrStage * 10 * Convert.ToDouble(acStore[adjStage]));
-                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * Convert.ToDouble(acStore[_outMasterGrid])) + (adjDepStage * 10 * Convert.ToDouble(acStore[_outMasterGrid]));
+                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * Convert.ToDouble(acStore[depCol])) + (adjDepStage * 10 * Convert.ToDouble(acStore[depCol]));
                         }
                     }
                 }
@@ -659,7 +659,7 @@ namespace RANGG_V10
             double adjArr, adjArrStage, adjDep, adjDepStage;
             int adjStage;
             ArrayList acStore = (ArrayList)acGrid[0];
-            int _outMasterGrid = acStore.Count - 1;
+            int depCol = acStore.Count - 1;
 
             //Each runway gets its own bulk combined grid to turn it into runway specific grids - initialize here first
             if (outMasterGrid[rwyIndex] == null)
@@ -680,11 +680,11 @@ namespace RANGG_V10
 
                         //Adjusting for test files
                         adjStage = (int)schedInfo[i, 4] - 1;
-                        for (; adjStage >= _outMasterGrid && adjStage > 1; adjStage--)
+                        for (; adjStage >= depCol && adjStage > 1; adjStage--)
                         { }
 
                         outMasterGrid[rwyIndex][row, 0] = outMasterGrid[rwyIndex][row, 0] + (adjArr * Convert.ToDouble(acStore[adjStage])) + (adjArrStage * 10 * Convert.ToDouble(acStore[adjStage]));
-                        outMasterGrid[rwyIndex][row, 1] = outMasterGrid[rwyIndex][row, 1] + (adjDep * Convert.ToDouble(acStore[_outMasterGrid])) + (adjDepStage * 10 * Convert.ToDouble(acStore[_outMasterGrid]));
+                        outMasterGrid[rwyIndex][row, 1] = outMasterGrid[rwyIndex][row, 1] + (adjDep * Convert.ToDouble(acStore[depCol])) + (adjDepStage * 10 * Convert.ToDouble(acStore[depCol]));
                     }
                 }
             }
@@ -710,7 +710,7 @@ namespace RANGG_V10
 
             double adjArr, adjArrStage, adjDep, adjDepStage;
             int adjStage;
-            int _outMasterGrid = acGrid.GetLength(1) - 1;
+            int depCol = acGrid.GetLength(1) - 1;
 
             //for each runway
             for (int rw = 0; rw < numRunways; rw++)
@@ -734,11 +734,11 @@ namespace RANGG_V10
 
                             //Adjusting for test files
                             adjStage = (int)schedInfo[i, 5] - 1;
-                            for (; adjStage >= _outMasterGrid && adjStage > 1; adjStage--)
+                            for (; adjStage >= depCol && adjStage > 1; adjStage--)
                             { }
 
                             outMasterGrid[rw][row, 0] = outMasterGrid[rw][row, 0] + (adjArr * Convert.ToDouble(acGrid[row, adjStage])) + (adjArrStage * 10 * Convert.ToDouble(acGrid[row, adjStage]));
-                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * Convert.ToDouble(acGrid[row, _outMasterGrid])) + (adjDepStage * 10 * Convert.ToDouble(acGrid[row, _outMasterGrid]));
+                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * Convert.ToDouble(acGrid[row, depCol])) + (adjDepStage * 10 * Convert.ToDouble(acGrid[row, depCol]));
                         }
                     }
                 }
@@ -760,7 +760,7 @@ namespace RANGG_V10
             double[][,] convertGrid = new double[runwayNoise.GetLength(0)][,];
             double[] tempGrid = new double[numRows];
             double[,] outputGrid = new double[numRows, 3];
-            double[,] tempGridz1;
+            double[,] mirroredGrid;
 
 
             for (int i = 0; i < runwayNoise.GetLength(0); i++)
@@ -771,8 +771,8 @@ namespace RANGG_V10
                 if (mirrFlag == 1)
                 {
                     outputGrid = ConvertGridToDNL(tempGrid, metricFlag, roundFlag, coordinatePts); //convert to DECIBELS
-                    tempGridz1 = MirrorGrid(outputGrid);
-                    convertGrid[i] = GridCombo(outputGrid, tempGridz1);
+                    mirroredGrid = MirrorGrid(outputGrid);
+                    convertGrid[i] = GridCombo(outputGrid, mirroredGrid);
                 }
                 else
                 {
