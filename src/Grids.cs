@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.IO;
-using System.Windows.Forms.DataVisualization.Charting;
 
 
 namespace RANGG_V10
@@ -370,9 +369,9 @@ namespace RANGG_V10
                     adjCnt = xGridCnt + (rowCounter * xGridCnt) + rowsGoneBy;
                 }
 
-                negativeFlippedGrid[i, 0] = Convert.ToDouble(xGrid[negCnt + i - adjCnt]);
-                negativeFlippedGrid[i, 1] = Convert.ToDouble(yGrid[negCnt + i - adjCnt]);
-                negativeFlippedGrid[i, 2] = Convert.ToDouble(dbGrid[negCnt + i - adjCnt]);
+                negativeFlippedGrid[i, 0] = xGrid[negCnt + i - adjCnt];
+                negativeFlippedGrid[i, 1] = yGrid[negCnt + i - adjCnt];
+                negativeFlippedGrid[i, 2] = dbGrid[negCnt + i - adjCnt];
             }
             return negativeFlippedGrid; // - now we have a negative grid flipped
         }
@@ -737,8 +736,8 @@ namespace RANGG_V10
                             for (; adjStage >= depCol && adjStage > 1; adjStage--)
                             { }
 
-                            outMasterGrid[rw][row, 0] = outMasterGrid[rw][row, 0] + (adjArr * Convert.ToDouble(acGrid[row, adjStage])) + (adjArrStage * 10 * Convert.ToDouble(acGrid[row, adjStage]));
-                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * Convert.ToDouble(acGrid[row, depCol])) + (adjDepStage * 10 * Convert.ToDouble(acGrid[row, depCol]));
+                            outMasterGrid[rw][row, 0] = outMasterGrid[rw][row, 0] + (adjArr * acGrid[row, adjStage]) + (adjArrStage * 10 * acGrid[row, adjStage]);
+                            outMasterGrid[rw][row, 1] = outMasterGrid[rw][row, 1] + (adjDep * acGrid[row, depCol]) + (adjDepStage * 10 * acGrid[row, depCol]);
                         }
                     }
                 }

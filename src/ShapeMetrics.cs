@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 using wContour;
 
 namespace RANGG_V10
@@ -261,8 +259,8 @@ namespace RANGG_V10
 
                 for (int i = 0; i < HullPoints.Count; i++)
                 {
-                    coord[i, 0] = Convert.ToDouble(HullPoints[i].X);
-                    coord[i, 1] = Convert.ToDouble(HullPoints[i].Y);
+                    coord[i, 0] = HullPoints[i].X;
+                    coord[i, 1] = HullPoints[i].Y;
 
                     if (i > 0)
                         perimeter[islandNum] = perimeter[islandNum] + (Math.Sqrt(Math.Pow(coord[i, 0] - coord[i - 1, 0], 2) + Math.Pow(coord[i, 1] - coord[i - 1, 1], 2)));
@@ -334,8 +332,7 @@ namespace RANGG_V10
             double disper = 0;
             double averDisper = 0;
             int numPoints = 0;
-            double[,] geoCoord = new double[1, 2];
-            geoCoord = AirportCentroid();
+            double[,] geoCoord = AirportCentroid();
             for (int islandNum = 0; islandNum < numIsle; islandNum++)
             {
                 numPoints += islandNFO[islandNum, 2];
@@ -362,7 +359,7 @@ namespace RANGG_V10
         {
             int numPoints = 0;
             double distance = 0;
-            double minium = 0;
+            double minimum = 0;
             double[,] geoCoord = AirportCentroid();
             for (int islandNum = 0; islandNum < numIsle; islandNum++)
             {
@@ -381,24 +378,23 @@ namespace RANGG_V10
 
             for (int i = 0; i < cPoints.Count; i++)
             {
-                pPoints[i, 0] = Convert.ToDouble(cPoints[i].X);
-                pPoints[i, 1] = Convert.ToDouble(cPoints[i].Y);
+                pPoints[i, 0] = cPoints[i].X;
+                pPoints[i, 1] = cPoints[i].Y;
             }
 
             for (int i = 0; i < pPoints.GetLength(0); i++)
             {
                 distance = Math.Sqrt((Math.Pow(pPoints[i, 0] - geoCoord[0, 0], 2) + Math.Pow(pPoints[i, 1] - geoCoord[0, 1], 2)));
                 if (i == 0)
-                    minium = distance;
-                else if (distance < minium)
-                    minium = distance;
+                    minimum = distance;
+                else if (distance < minimum)
+                    minimum = distance;
             }
 
             double gArea = area[levelIndex];
 
-            double idealCircleCirc = 0.0;
-            idealCircleCirc = Math.Pow((gArea / (Math.PI)), 0.5);
-            double gIndex = (minium) / idealCircleCirc;
+            double idealCircleCirc = Math.Pow((gArea / (Math.PI)), 0.5);
+            double gIndex = (minimum) / idealCircleCirc;
 
             return gIndex;
         }
@@ -422,8 +418,8 @@ namespace RANGG_V10
 
             for (int i = 0; i < HullPoints.Count; i++)
             {
-                coord[i, 0] = Convert.ToDouble(HullPoints[i].X);
-                coord[i, 1] = Convert.ToDouble(HullPoints[i].Y);
+                coord[i, 0] = HullPoints[i].X;
+                coord[i, 1] = HullPoints[i].Y;
 
                 if (i > 0)
                     perimeter += Math.Sqrt(Math.Pow((coord[i, 0] - coord[i - 1, 0]), 2) + Math.Pow((coord[i, 1] - coord[i - 1, 1]), 2));
@@ -433,8 +429,7 @@ namespace RANGG_V10
 
             double dArea = area[levelIndex];
 
-            double idealCircleCirc = 0.0;
-            idealCircleCirc = Math.PI * 2 * Math.Pow((dArea / (Math.PI)), 0.5);
+            double idealCircleCirc = Math.PI * 2 * Math.Pow((dArea / (Math.PI)), 0.5);
             double dIndex = idealCircleCirc / perimeter;
 
             return dIndex;
@@ -445,8 +440,7 @@ namespace RANGG_V10
 
             double[,] allxypoints = new double[contourXY.PointList.Count, 3];         // stores all x and y locations along with the angle they are at relative to the centroid (column 2)
             int inc = 1;            // the incremental angle in degrees being studied in this analysis
-            double[,] geoCoord = new double[1, 2];
-            geoCoord = AirportCentroid();
+            double[,] geoCoord = AirportCentroid();
             // this part of the code computes the angle between the radial direction of interest and the x-axis and determines which points lie on either side of the radial
 
             for (int i = 0; i < contourXY.PointList.Count; i++)
@@ -714,15 +708,15 @@ namespace RANGG_V10
                     {
                         if (i < airportGeometry.GetLength(0) - 1)
                         {
-                            totalX += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] + airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 1]) * (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
-                            totalY += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2] + airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 2]) * (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
-                            area += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
+                            totalX += (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] + airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 1]) * (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
+                            totalY += (airportGeometry[Convert.ToInt16(pointIndex[i]), 2] + airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 2]) * (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
+                            area += (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 2] - airportGeometry[Convert.ToInt16(pointIndex[i + 1]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
                         }
                         else
                         {
-                            totalX += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] + airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 1]) * (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
-                            totalY += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2] + airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 2]) * (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
-                            area += (airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[(int)Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[(int)Convert.ToInt16(pointIndex[i]), 2]);
+                            totalX += (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] + airportGeometry[Convert.ToInt16(pointIndex[0]), 1]) * (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
+                            totalY += (airportGeometry[Convert.ToInt16(pointIndex[i]), 2] + airportGeometry[Convert.ToInt16(pointIndex[0]), 2]) * (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
+                            area += (airportGeometry[Convert.ToInt16(pointIndex[i]), 1] * airportGeometry[Convert.ToInt16(pointIndex[0]), 2] - airportGeometry[Convert.ToInt16(pointIndex[0]), 1] * airportGeometry[Convert.ToInt16(pointIndex[i]), 2]);
                         }
                     }
                     area = 0.5 * area;
@@ -747,8 +741,7 @@ namespace RANGG_V10
         {
             double proxIndex = 0.0;
             int nPoints = gridXY.GetLength(0);
-            double[,] geoCoord = new double[1, 2];
-            geoCoord = AirportCentroid();
+            double[,] geoCoord = AirportCentroid();
             for (int i = 0; i < gridXY.GetLength(0); i++)
             {
                 proxIndex = proxIndex + Math.Pow((Math.Pow((gridXY[i, 0] - geoCoord[0, 0]), 2) + Math.Pow((gridXY[i, 1] - geoCoord[0, 1]), 2)), 0.5);
@@ -765,8 +758,7 @@ namespace RANGG_V10
         {
             double spinIndex = 0.0;
             int nPoints = gridXY.GetLength(0);
-            double[,] geoCoord = new double[1, 2];
-            geoCoord = AirportCentroid();
+            double[,] geoCoord = AirportCentroid();
             for (int i = 0; i < gridXY.GetLength(0); i++)
             {
                 spinIndex = spinIndex + Math.Pow((gridXY[i, 0] - geoCoord[0, 0]), 2) + Math.Pow((gridXY[i, 1] - geoCoord[0, 1]), 2);
@@ -794,8 +786,7 @@ namespace RANGG_V10
             double gArea = area[levelIndex];
 
 
-            double circleRadius = 0.0;
-            circleRadius = Math.Sqrt(gArea / Math.PI);
+            double circleRadius = Math.Sqrt(gArea / Math.PI);
             cohesionIndex = (0.9054 * circleRadius) / cohesionIndex;
             return cohesionIndex;
         }
@@ -820,10 +811,10 @@ namespace RANGG_V10
 
             for (int i = 0; i < cPoints.Count; i++)
             {
-                pPoints[i, 0] = Convert.ToDouble(cPoints[i].X);
-                pPoints[i, 1] = Convert.ToDouble(cPoints[i].Y);
+                pPoints[i, 0] = cPoints[i].X;
+                pPoints[i, 1] = cPoints[i].Y;
             }
-            double[] minium = new double[gridXY.GetLength(0)];
+            double[] minimum = new double[gridXY.GetLength(0)];
             double distance = 0;
             double total = 0;
             double depthIndex = 0.0;
@@ -835,23 +826,22 @@ namespace RANGG_V10
                 {
                     distance = Math.Sqrt((Math.Pow(gridXY[i, 0] - pPoints[j, 0], 2) + Math.Pow(gridXY[i, 1] - pPoints[j, 1], 2)));
                     if (j == 0)
-                        minium[i] = distance;
-                    else if (distance < minium[i])
-                        minium[i] = distance;
+                        minimum[i] = distance;
+                    else if (distance < minimum[i])
+                        minimum[i] = distance;
                 }
             }
 
             // here we calculate the actual depth index
-            for (int i = 0; i < minium.GetLength(0); i++)
+            for (int i = 0; i < minimum.GetLength(0); i++)
             {
-                total += minium[i];
+                total += minimum[i];
             }
-            double averageDepth = total / minium.GetLength(0);
+            double averageDepth = total / minimum.GetLength(0);
 
             double gArea = area[levelIndex];
-            double red = 0.0;
-            red = Math.Sqrt(gArea / Math.PI);
-            depthIndex = averageDepth / (red / 3);
+            double radius = Math.Sqrt(gArea / Math.PI);
+            depthIndex = averageDepth / (radius / 3);
 
             return depthIndex;
         }
