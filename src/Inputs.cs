@@ -269,7 +269,7 @@ namespace RANGG_V10
                             }
                             else 
                             {
-                                int[] indCombOps = EM.FindAllIndexof<int>(compareUniqueOPs, (int)flightSched[i, 5]);
+                                int[] indCombOps = compareUniqueOPs.FindAllIndexof((int)flightSched[i, 5]);
                                 output[indCombOps[0], 1] = output[indCombOps[0], 1] + flightSched[i, 1];
                                 output[indCombOps[0], 2] = output[indCombOps[0], 2] + flightSched[i, 2];
                                 output[indCombOps[0], 3] = output[indCombOps[0], 3] + flightSched[i, 3];
@@ -310,7 +310,7 @@ namespace RANGG_V10
                         }
                         else
                         {
-                            int[] indCombOps = EM.FindAllIndexof<int>(compareUniqueOPs, (int)flightSchedByRunway[i, 4]);
+                            int[] indCombOps = compareUniqueOPs.FindAllIndexof((int)flightSchedByRunway[i, 4]);
                             output[indCombOps[0], 0] = output[indCombOps[0], 0] + flightSchedByRunway[i, 0];
                             output[indCombOps[0], 1] = output[indCombOps[0], 1] + flightSchedByRunway[i, 1];
                             output[indCombOps[0], 2] = output[indCombOps[0], 2] + flightSchedByRunway[i, 2];

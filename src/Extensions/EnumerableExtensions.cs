@@ -3,7 +3,7 @@ namespace RANGG_V10
     using System.Collections.Generic;
     using System.Linq;
 
-    public static class EM
+    public static class EnumerableExtensions
     {
         public static int[] FindAllIndexof<T>(this IEnumerable<T> values, T val)
         {
