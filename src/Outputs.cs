@@ -150,20 +150,20 @@ namespace RANGG_V10
         // Function for writing areas for analysis and plotting
         public void WriteArea(double[][] area, double[][] length, double[][] width, double[] level, int totalCases, string[,] caseListing)
         {
-            using (StreamWriter trajOut = new StreamWriter("Areas.csv"))
+            using (StreamWriter areaOut = new StreamWriter("Areas.csv"))
             {
-                trajOut.Write("Case,");
+                areaOut.Write("Case,");
                 for (int i = 0; i < level.GetLength(0); i++)
                 {
-                    trajOut.Write("Area {0} (nmi^2), ", level[i]);
+                    areaOut.Write("Area {0} (nmi^2), ", level[i]);
                 }
                 for (int i = 0; i < totalCases; i++)
                 {
-                    trajOut.WriteLine();
-                    trajOut.Write("{0},", caseListing[i, 0]);
+                    areaOut.WriteLine();
+                    areaOut.Write("{0},", caseListing[i, 0]);
                     for (int j = 0; j < (area[i]?.GetLength(0) ?? 0); j++)
                     {
-                        trajOut.Write("{0},", area[i][j]);
+                        areaOut.Write("{0},", area[i][j]);
                     }
                 }
             }
@@ -192,22 +192,22 @@ namespace RANGG_V10
 
         public void ContribAverage(double[,] averages, string[] classes)
         {
-            using (StreamWriter trajOut = new StreamWriter("Contribution_Averages.csv"))
+            using (StreamWriter contribOut = new StreamWriter("Contribution_Averages.csv"))
             {
-                trajOut.Write("Class,");
+                contribOut.Write("Class,");
                 for (int i = 0; i < averages.GetLength(1); i++)
                 {
-                    trajOut.Write("Contribution Case {0},", i);
+                    contribOut.Write("Contribution Case {0},", i);
                 }
-                trajOut.WriteLine();
+                contribOut.WriteLine();
                 for (int i = 0; i < averages.GetLength(0); i++)
                 {
-                    trajOut.Write("{0},", classes[i]);
+                    contribOut.Write("{0},", classes[i]);
                     for (int j = 0; j < averages.GetLength(1); j++)
                     {
-                        trajOut.Write("{0},", averages[i, j]);
+                        contribOut.Write("{0},", averages[i, j]);
                     }
-                    trajOut.WriteLine();
+                    contribOut.WriteLine();
                 }
             }
         }
